@@ -16,6 +16,8 @@ namespace hlds_proc_d
             // Binds this proxy to the fixed local endpoint, so the service must listen on port
             // 27800 under that URI.
             ConfigureProxy(this.GetType(), "http://localhost:27800/RemoteInterface");
+            // Mono's ConfigureProxy leaves _tp null, so the transparent proxy is made here.
+            _tp = System.Runtime.Remoting.RemotingServices.Connect(this.GetType(), "http://localhost:27800/RemoteInterface");
         }
 
         public Object RemotingReference

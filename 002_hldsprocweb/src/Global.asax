@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="hlds_proc_web.Global" %>
