@@ -156,7 +156,6 @@ namespace hlds_proc_d
 		{
 			DataRow row;
 			int bits;
-			string missing = Missing(a[0], a[1]);
 			switch(cmd)
 			{
 				case "sys_login":
@@ -207,7 +206,7 @@ namespace hlds_proc_d
 					{
 						return "noaccess";
 					}
-					return missing ?? Perm(a[0], a[1]).ToString();
+					return Missing(a[0], a[1]) ?? Perm(a[0], a[1]).ToString();
 				case "sys_setwebperm":
 					if(!Has(user, "_global", 64))
 					{
@@ -217,6 +216,7 @@ namespace hlds_proc_d
 					{
 						return "badperm";
 					}
+					string missing = Missing(a[0], a[1]);
 					if(missing != null)
 					{
 						return missing;
