@@ -64,9 +64,10 @@ namespace hlds_proc.tests
 			b.Post("btnApply", "txtPort", "27016", "lbMaxPlayers", "12", "cblAffinity$1", null);
 			Assert.Equal("/serverlist.aspx", b.Url);
 			Assert.Contains("<option value=\"beta\">", b.Page);
-			Assert.Contains("|port|27016|", Cmd("sys_getprops \"beta\""));
-			Assert.Contains("|max_players|12|", Cmd("sys_getprops \"beta\""));
-			Assert.Contains("|affinity|1|", Cmd("sys_getprops \"beta\""));
+			string props = Cmd("sys_getprops \"beta\"");
+			Assert.Contains("|port|27016|", props);
+			Assert.Contains("|max_players|12|", props);
+			Assert.Contains("|affinity|1|", props);
 		}
 
 		[Fact]
