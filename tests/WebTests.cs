@@ -75,12 +75,13 @@ namespace hlds_proc.tests
 		{
 			Cmd("sys_setprops \"_new\" \"name\" \"gamma\" \"port\" \"1\" \"auto_start\" \"1\" \"max_players\" \"16\" \"priority\" \"2\" "
 				+ "\"affinity\" \"2\" \"auto_update\" \"1\" \"hlds_tool_path\" \"/t\"");
-			Cmd("sys_setprops \"_new\" \"name\" \"delta\" \"port\" \"1\" \"hlds_tool_path\" \"/t\"");
+			Cmd("sys_setprops \"_new\" \"name\" \"delta\" \"port\" \"1\" \"hlds_tool_path\" \"/t\" \"steam_un\" \"u\"");
 			Cmd("sys_setwebperm \"admin\" \"gamma\" \"2\"");
 			Cmd("sys_setwebperm \"admin\" \"delta\" \"2\"");
 			Browser b = Browser.Login("admin", "pw");
 			b.Post("btnProperties", "lstServers", "delta");
-			Assert.Equal("", b.Form()["txtHLDSToolPath"]);
+			b.Post("btnApply");
+			Assert.Contains("|hlds_tool_path|/t|steam_un|u|", Cmd("sys_getprops \"delta\""));
 
 			b.Get("serverlist.aspx");
 			b.Post("btnProperties", "lstServers", "gamma");

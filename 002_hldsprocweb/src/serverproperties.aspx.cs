@@ -264,8 +264,8 @@ namespace hlds_proc_web
 						{
 							chkAutoUpdate.Checked = (val == "1"); 
 						}
-						else if(chkAutoUpdate.Checked && (result[i] == "hlds_tool_path"
-							|| result[i] == "steam_un" || result[i] == "steam_pw"))
+						else if(result[i] == "hlds_tool_path"
+							|| result[i] == "steam_un" || result[i] == "steam_pw")
 						{
 							if(result[i] == "hlds_tool_path")
 							{
