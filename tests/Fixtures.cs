@@ -31,7 +31,7 @@ namespace hlds_proc.tests
 
 		public void Start()
 		{
-			proc = Process.Start(new ProcessStartInfo("mono", Root + "/001_hldsprocd/daemon/bin/Debug/net48/hlds_proc_d.exe")
+			proc = Process.Start(new ProcessStartInfo("mono", Root + "/hlds_proc_d/daemon/bin/Debug/net48/hlds_proc_d.exe")
 				{ WorkingDirectory = dir, UseShellExecute = false });
 			for(int i = 0; ; ++i)
 			{
@@ -83,7 +83,7 @@ namespace hlds_proc.tests
 		{
 			Cmd("sys_addwebuser \"admin\" \"pw\"");
 			Cmd("sys_setwebperm \"admin\" \"_global\" \"96\"");
-			web = Process.Start(new ProcessStartInfo("sh", Root + "/002_hldsprocweb/start.sh 8089") { UseShellExecute = false });
+			web = Process.Start(new ProcessStartInfo("sh", Root + "/hlds_proc_web/start.sh 8089") { UseShellExecute = false });
 			for(int i = 0; ; ++i)
 			{
 				try
